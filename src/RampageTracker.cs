@@ -174,6 +174,7 @@ namespace Rampage
         /// </summary>
         private void ExecuteTier()
         {
+            CheckDuplicate();
             switch (currentTier)
             {
             case 1:
