@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using R2API;
 using RoR2;
 using RoR2.Projectile;
 using UnityEngine;
@@ -215,7 +216,7 @@ namespace Rampage.Tests
         public void Item_BiscoLeashStacksScaleTheBonuses()
         {
             body.inventory.GiveItem((ItemIndex)Rampage.BiscoLeashItemID, 1);
-            body.inventory.GiveItem((ItemIndex)(Rampage.BiscoLeashItemID + 1), 5);
+            body.inventory.GiveItem(ItemAPI.Add(new CustomItem(new ItemDef())), 5);
             Kill(20);
 
             Assert.Equal(12f * 1.4f, body.damage, 4);
