@@ -44,8 +44,8 @@ namespace Rampage
             BiscoLeashItemID = (int)ItemAPI.Add(new CustomItem(new ItemDef
             {
                 name = "Bisco's Leash",
-                pickupToken = "Kill streaks raise your damage and move speed.",
-                descriptionToken = "Every 20 kills of a streak give +20% damage and +10% move speed per stack.",
+                pickupToken = "Kill streaks raise damage and move speed.",
+                descriptionToken = "Per 20 kills of a streak: +20% damage, +10% move speed (per stack).",
                 tier = ItemTier.Tier2
             }));
             InitPrefabs();

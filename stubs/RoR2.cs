@@ -1,7 +1,6 @@
 // Stand-in for the game's API (RoR2, RoR2.Projectile), not the game: what the mod calls, with chat, projectiles and blasts printed.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using R2API;
 using UnityEngine;
 
@@ -51,11 +50,10 @@ namespace RoR2
 
     public class CameraRigController : MonoBehaviour
     {
-        private static readonly List<CameraRigController> instances = new List<CameraRigController>();
-        public static readonly ReadOnlyCollection<CameraRigController> readOnlyInstancesList = instances.AsReadOnly();
+        public static readonly List<CameraRigController> readOnlyInstancesList = new List<CameraRigController>();
         public NetworkUser viewer;
 
-        private void Awake() => instances.Add(this);
+        private void Awake() => readOnlyInstancesList.Add(this);
     }
 
     public class NetworkUser : MonoBehaviour

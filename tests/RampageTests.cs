@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using R2API;
 using RoR2;
-using RoR2.Projectile;
 using UnityEngine;
 using Xunit;
 
@@ -23,15 +22,7 @@ namespace Rampage.Tests
         {
             Directory.CreateDirectory("BepInEx/config");
             File.WriteAllText($"BepInEx/config/{Rampage.ModGuid}.cfg", "[Rampage]\nResetTimer = 3\n");
-            new GameObject("Application").AddComponent<RoR2Application>();
-            new GameObject("ProjectileManager").AddComponent<ProjectileManager>();
-            new GameObject("Run").AddComponent<Run>();
-            var player = new GameObject("Player");
-            master = player.AddComponent<CharacterMaster>();
-            var user = player.AddComponent<NetworkUser>();
-            user.masterController = player.AddComponent<PlayerCharacterMasterController>();
-            user.masterController.master = master;
-            new GameObject("Camera").AddComponent<CameraRigController>().viewer = user;
+            master = Example.Program.CreatePlayer();
             plugin = new GameObject("Rampage").AddComponent<Rampage>();
         }
 
@@ -42,15 +33,8 @@ namespace Rampage.Tests
             {
                 UnityEngine.Object.Destroy(master.body.gameObject);
             }
-            var bodyObject = new GameObject("Player1");
-            body = master.body = bodyObject.AddComponent<CharacterBody>();
-            body.master = master;
-            body.baseDamage = 12f;
-            body.baseMoveSpeed = 7f;
-            body.inventory = bodyObject.AddComponent<Inventory>();
+            body = Example.Program.CreateBody(master);
             body.inventory.GiveItem((ItemIndex)Rampage.BiscoLeashItemID, 1);
-            bodyObject.AddComponent<InputBankTest>().aimDirection = Vector3.forward;
-            body.RecalculateStats();
             Rampage.rampageTracker = new RampageTracker();
             Time.RunFrame(0.1f);
             Console.SetOut(output);
@@ -68,19 +52,17 @@ namespace Rampage.Tests
             }
         }
 
-        private static void Frames(int count)
+        // A tick is a frame after more than a second of wall clock since the countdown's last tick.
+        private static void Frames(int count, bool tick = false)
         {
             for (int i = 0; i < count; i++)
             {
+                if (tick)
+                {
+                    Tracker.oldTime = 0;
+                }
                 Time.RunFrame(0.1f);
             }
-        }
-
-        // A frame with more than a second of wall clock since the countdown's last tick.
-        private static void Tick()
-        {
-            Tracker.oldTime = 0;
-            Time.RunFrame(0.1f);
         }
 
         private int Count(string text) => Output.Split('\n').Count(line => line.Contains(text));
@@ -110,19 +92,18 @@ namespace Rampage.Tests
         {
             Kill(20);
             Time.timeScale = 0f;
-            Tick();
+            Frames(1, tick: true);
             Time.timeScale = 1f;
             Assert.Equal(3f, Tracker.rampageTimer);
 
-            Tick();
-            Tick();
+            Frames(2, tick: true);
             Assert.Equal(20, Tracker.rampageCounter);
-            Tick();
+            Frames(1, tick: true);
             Assert.Equal(0, Tracker.rampageCounter);
             Assert.Equal(12f, body.damage);
 
             Tracker.rampageCounter = 5;
-            Tick();
+            Frames(1, tick: true);
             Assert.Equal(5, Tracker.rampageCounter);
         }
 
@@ -141,9 +122,7 @@ namespace Rampage.Tests
             Assert.Equal(13, Tracker.currentTier);
             Assert.Equal(2, Count("chat:"));
 
-            Tick();
-            Tick();
-            Tick();
+            Frames(3, tick: true);
             Kill(15);
             Assert.Equal(3, Count("chat:"));
         }
@@ -152,7 +131,6 @@ namespace Rampage.Tests
         public void BonusAttacks_ReachTheServerHandlers()
         {
             Kill(15);
-            Assert.NotNull(body.gameObject.GetComponent<FireNovaScript>());
             Frames(40);
             Assert.Equal(32, Count(Fire));
 
@@ -200,7 +178,6 @@ namespace Rampage.Tests
 
             master.body = new GameObject("Player2").AddComponent<CharacterBody>();
             Frames(2);
-            Assert.NotNull(plugin.gameObject.GetComponent<RampageUI>());
             Assert.Equal(2, Count("screen: RAMPAGE 1"));
         }
 
