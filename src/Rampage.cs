@@ -41,13 +41,13 @@ namespace Rampage
         public void Awake()
         {
             resetTimerConfig = Config.Bind("Rampage", "ResetTimer", 10f, "Seconds without a kill before the streak resets.");
-            BiscoLeashItemID = (int)ItemAPI.Add(new CustomItem(new ItemDef
+            BiscoLeashItemID = (int)ItemAPI.Add(new ItemDef
             {
                 name = "Bisco's Leash",
                 pickupToken = "Kill streaks raise damage and move speed.",
                 descriptionToken = "Per 20 kills of a streak: +20% damage, +10% move speed (per stack).",
                 tier = ItemTier.Tier2
-            }));
+            });
             InitPrefabs();
             rampageTracker = new RampageTracker();
 

@@ -3,19 +3,12 @@ using RoR2;
 
 namespace R2API
 {
-    public class CustomItem
-    {
-        public CustomItem(ItemDef itemDef) => ItemDef = itemDef;
-
-        public ItemDef ItemDef { get; }
-    }
-
     public static class ItemAPI
     {
         private static int added;
 
         // Each new item takes the next free index.
-        public static ItemIndex Add(CustomItem item) => (ItemIndex)added++;
+        public static ItemIndex Add(ItemDef item) => (ItemIndex)added++;
     }
 
     public static class RecalculateStatsAPI

@@ -193,7 +193,7 @@ namespace Rampage.Tests
         public void Item_BiscoLeashStacksScaleTheBonuses()
         {
             body.inventory.GiveItem((ItemIndex)Rampage.BiscoLeashItemID, 1);
-            body.inventory.GiveItem(ItemAPI.Add(new CustomItem(new ItemDef())), 5);
+            body.inventory.GiveItem(ItemAPI.Add(new ItemDef()), 5);
             Kill(20);
 
             Assert.Equal(12f * 1.4f, body.damage, 4);
