@@ -68,7 +68,7 @@ namespace Rampage.Tests
         private int Count(string text) => Output.Split('\n').Count(line => line.Contains(text));
 
         [Fact]
-        public void Load_PluginHooksKillsStatsAndActions()
+        public void Load_PluginHooksKillsAndStats()
         {
             Kill(1);
 
