@@ -31,9 +31,9 @@ namespace Rampage
 
         private void Update()
         {
-            // Once the viewed player has no body, the component removes itself, and OnDestroy
-            // tears down the text objects.
-            if (RoR2.CameraRigController.readOnlyInstancesList.FirstOrDefault().viewer.masterController.master.GetBody() == null)
+            // Once the camera or the viewed player's body is gone, the component removes itself, and
+            // OnDestroy tears down the text objects.
+            if (RoR2.CameraRigController.readOnlyInstancesList.FirstOrDefault()?.viewer.masterController.master.GetBody() == null)
             {
                 UnityEngine.Object.Destroy(this);
             }

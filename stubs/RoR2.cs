@@ -54,6 +54,8 @@ namespace RoR2
         public NetworkUser viewer;
 
         private void Awake() => readOnlyInstancesList.Add(this);
+
+        private void OnDestroy() => readOnlyInstancesList.Remove(this);
     }
 
     public class NetworkUser : MonoBehaviour

@@ -179,6 +179,12 @@ namespace Rampage.Tests
             master.body = new GameObject("Player2").AddComponent<CharacterBody>();
             Frames(2);
             Assert.Equal(2, Count("screen: RAMPAGE 1"));
+
+            var camera = CameraRigController.readOnlyInstancesList[0];
+            UnityEngine.Object.Destroy(camera.gameObject);
+            Frames(1);
+            Assert.Null(plugin.gameObject.GetComponent<RampageUI>());
+            new GameObject("Camera").AddComponent<CameraRigController>().viewer = camera.viewer;
         }
 
         [Fact]
