@@ -129,12 +129,12 @@ namespace Rampage
         public bool Arcing;
         public float DelayMilliSeconds;
 
-        public FNData(float damage, int waveCount, int projId = 1, bool inwards = false, float delayMilliSeconds = 0f)
+        public FNData(float damage, int waveCount, int projId = 1, bool arcing = false, float delayMilliSeconds = 0f)
         {
             Damage = damage;
             WaveCount = waveCount;
             ProjId = projId;
-            Arcing = inwards;
+            Arcing = arcing;
             DelayMilliSeconds = delayMilliSeconds;
         }
 

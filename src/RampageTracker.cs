@@ -178,7 +178,7 @@ namespace Rampage
             switch (currentTier)
             {
             case 1:
-                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 2, 2, inwards: true), null);
+                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 2, 2, arcing: true), null);
                 break;
             case 2:
                 Rampage.SendDADataToServer.Invoke(new DAData(Rampage.DamageStat, 100f), null);
@@ -191,13 +191,13 @@ namespace Rampage
                 Rampage.SendIntToServer.Invoke(70, null);
                 break;
             case 5:
-                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 2, 1, inwards: true), null);
+                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 2, 1, arcing: true), null);
                 break;
             case 6:
                 Rampage.SendIntToServer.Invoke(135, null);
                 break;
             case 7:
-                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 5, 2, inwards: false, 1000f), null);
+                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 5, 2, arcing: false, 1000f), null);
                 break;
             case 8:
                 Rampage.SendIntToServer.Invoke(220, null);
@@ -210,14 +210,14 @@ namespace Rampage
                 Rampage.SendDADataToServer.Invoke(new DAData(Rampage.DamageStat, 100f), null);
                 break;
             case 11:
-                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 5, 1, inwards: true, 1f), null);
+                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 5, 1, arcing: true, 1f), null);
                 break;
             case 12:
                 Rampage.SendDADataToServer.Invoke(new DAData(Rampage.DamageStat, 100f), null);
                 Rampage.SendDADataToServer.Invoke(new DAData(Rampage.DamageStat, 100f), null);
                 break;
             case 13:
-                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 5, 2, inwards: false, 500f), null);
+                Rampage.SendFNDataToServer.Invoke(new FNData(Rampage.DamageStat, 5, 2, arcing: false, 500f), null);
                 Rampage.SendDADataToServer.Invoke(new DAData(Rampage.DamageStat, 100f), null);
                 Rampage.SendDADataToServer.Invoke(new DAData(Rampage.DamageStat, 100f), null);
                 Rampage.SendIntToServer.Invoke(135, null);

@@ -151,13 +151,13 @@ namespace Rampage.Tests
             Assert.Equal(15, Count(Lightning));
             Assert.Contains(Lightning + " by Player1 at (0.00, 1.10, 0.00) toward (0.02, 0.00, 1.00) damage 20", Output);
 
-            nova.FireNova(body, new FNData(10f, 2, 2, inwards: false, 1000f));
+            nova.FireNova(body, new FNData(10f, 2, 2, arcing: false, 1000f));
             Frames(5);
             Assert.Equal(15, Count(Fire));
             Frames(6);
             Assert.Equal(30, Count(Fire));
 
-            nova.FireNova(body, new FNData(10f, 1, 1, inwards: true));
+            nova.FireNova(body, new FNData(10f, 1, 1, arcing: true));
             Frames(5);
             Assert.InRange(Count(Lightning), 16, 29);
             Frames(20);
