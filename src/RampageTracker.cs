@@ -56,18 +56,18 @@ namespace Rampage
         /// </summary>
         public void PlusOne()
         {
-            if (!(Run.instance == null))
+            if (Run.instance != null)
             {
                 int itemCount = Rampage.currBody.inventory.GetItemCount((ItemIndex)Rampage.BiscoLeashItemID);
                 rampageTimer = Rampage.resetTimerConfig.Value;
                 rampageCounter++;
                 // The bonus scales with both streak and item stack. For example, 40 kills with 1
                 // item gives 40 / 20 * 0.2 = 0.4 damage; with 2 items it gives 0.8.
-                incDamage = (float)rampageCounter / 20f * (0.2f * (float)itemCount);
-                incMoveSpeed = (float)rampageCounter / 20f * (0.1f * (float)itemCount);
+                incDamage = rampageCounter / 20f * (0.2f * itemCount);
+                incMoveSpeed = rampageCounter / 20f * (0.1f * itemCount);
                 // Stats are recomputed so the new bonuses apply right away instead of waiting for
                 // the next recalculation.
-                if ((bool)CameraRigController.readOnlyInstancesList.First().viewer.masterController.master.GetBody())
+                if (CameraRigController.readOnlyInstancesList.First().viewer.masterController.master.GetBody())
                 {
                     CameraRigController.readOnlyInstancesList.First().viewer.masterController.master.GetBody().RecalculateStats();
                 }
@@ -104,7 +104,7 @@ namespace Rampage
                         oldTier = 0;
                         incDamage = 0f;
                         incMoveSpeed = 0f;
-                        if ((bool)CameraRigController.readOnlyInstancesList.First().viewer.masterController.master.GetBody())
+                        if (CameraRigController.readOnlyInstancesList.First().viewer.masterController.master.GetBody())
                         {
                             CameraRigController.readOnlyInstancesList.First().viewer.masterController.master.GetBody().RecalculateStats();
                         }
@@ -121,7 +121,7 @@ namespace Rampage
         /// </summary>
         public void UpdateMsg()
         {
-            if (!(Rampage.currBody == null))
+            if (Rampage.currBody != null)
             {
                 string text = Rampage.currBody.GetUserName();
                 messages[0] = $"<style=cDeath>{text}</style> is on <style=cDeath>FIRE !</style> {rampageCounter} <style=cDeath>kills RAMPAGE</style>";
