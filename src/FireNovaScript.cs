@@ -62,13 +62,10 @@ namespace Rampage
         private void WaveSpawner()
         {
             _ang = 1f;
-            var i = 0f;
-
             while (_ang <= 360)
             {
                 FireProjectiles(_ang, _projId);
                 _ang = _ang + 24f;
-                i++;
             }
         }
 

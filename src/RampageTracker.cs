@@ -146,11 +146,9 @@ namespace Rampage
                     if (currentTier != oldTier)
                     {
                         UpdateMsg();
-                        // Next(5) yields 0 to 4, matching the five entries in messages.
-                        int num = new Random().Next(5);
                         RoR2.Chat.SendBroadcastChat(new RoR2.Chat.SimpleChatMessage
                         {
-                            baseToken = messages[num]
+                            baseToken = messages[new Random().Next(messages.Length)]
                         });
                         oldTier = currentTier;
                         return true;
